@@ -6,9 +6,8 @@ public class Fence : MonoBehaviour
 
     private Animator _animator;
 
-    private void Start()
+    private void Awake()
     {
-        // Open or Close called before Start runs finds no Animator yet.
         _animator = GetComponent<Animator>();
     }
     public void Open()
