@@ -208,9 +208,9 @@ public class CombatTests : ArenaTest
 
         Engine.Run(2.9f);
         Assert.False(_player.enabled);
-        Engine.Run(0.2f);
-        Assert.True(_player.enabled && weapon.enabled && agent.enabled);
-        Assert.Equal(-3, _player.transform.position.z, 1);
+        RunUntil(() => _player.enabled, 0.2f);
+        Assert.True(weapon.enabled && agent.enabled);
+        Assert.Equal(new Vector3(0, 0, -3), _player.transform.position);
         _player.AddDamage(2);
         Assert.True(_player.enabled);
         Input.SetButton("Fire", true);
