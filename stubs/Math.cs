@@ -32,7 +32,6 @@ namespace UnityEngine
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     // Held as Euler angles in degrees; only the turn about y is applied to vectors, the only turn

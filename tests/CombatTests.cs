@@ -47,6 +47,8 @@ public class CombatTests : ArenaTest
     {
         var flash = Find<MuzzleFlash>();
         flash.GetComponent<WFX_LightFlicker>().enabled = false;
+        Input.SetAxis("RHorizontal", 1);
+        Engine.Run(0.5f);
         Input.SetButton("Fire", true);
         Engine.Step();
 
@@ -56,10 +58,10 @@ public class CombatTests : ArenaTest
         {
             Assert.Equal(20, bullet.Speed);
             Assert.Equal(3, bullet.Damage);
-            float yaw = bullet.transform.eulerAngles.y;
-            Assert.True(yaw <= 10 || yaw >= 350, $"yaw {yaw}");
-            Assert.Equal(flash.transform.position, bullet.transform.position);
+            Assert.InRange(bullet.transform.eulerAngles.y, 80, 100);
+            Assert.Equal(new Vector3(1, 0, -3), bullet.transform.position);
         }
+        Assert.Equal(3, volley.Select(b => b.transform.eulerAngles.y).Distinct().Count());
         AudioSource source = Find<PlayerSounds>().GetComponent<AudioSource>();
         Assert.InRange(source.pitch, 0.9f, 1.1f);
         Assert.InRange(source.PlayedVolume, 0.9f, 1f);
