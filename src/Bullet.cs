@@ -43,7 +43,7 @@ public class Bullet : MonoBehaviour
 
             if (_enemyHitFX)
                 Instantiate(_enemyHitFX, collision.contacts[0].point,
-                    Quaternion.Euler(collision.contacts[0].normal));
+                    Quaternion.LookRotation(collision.contacts[0].normal, Vector3.up));
 
             if (_floatingDamage)
             {
@@ -70,7 +70,7 @@ public class Bullet : MonoBehaviour
     void EnvironmentParticles(ContactPoint contact)
     {
         if (_environmentHitFX)
-            Instantiate(_environmentHitFX, contact.point, Quaternion.Euler(contact.normal));
+            Instantiate(_environmentHitFX, contact.point, Quaternion.LookRotation(contact.normal, Vector3.up));
     }
 
     void KnockBack(NavMeshAgent agent)

@@ -19,6 +19,8 @@ public class GameManager : Singleton<GameManager>
     {
         if(Input.GetButtonDown("Start"))
         {
+            // Undoes the slow motion of EndGame, which would otherwise outlast the reload.
+            Time.timeScale = 1f;
             SceneManager.LoadScene(1);
         }
     }

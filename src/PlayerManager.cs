@@ -23,10 +23,11 @@ public class PlayerManager : Singleton<PlayerManager> {
 
     void ReactivatePlayer()
     {
+        // Health and the start position are restored before the agent is turned back on, so it
+        // attaches to the navmesh at the start and not high above the arena.
+        _player.GetComponent<Player>().ResetPlayer();
         _player.GetComponent<Player>().enabled = true;
         _player.GetComponentInChildren<WeaponController>().enabled = true;
         _player.GetComponent<NavMeshAgent>().enabled = true;
-        // Components are turned back on before ResetPlayer restores health and the start position.
-        _player.GetComponent<Player>().ResetPlayer();
     }
 }

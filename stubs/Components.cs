@@ -90,7 +90,8 @@ namespace UnityEngine
 namespace UnityEngine.AI
 {
     // Walks straight toward its destination, speeding up and braking at a fixed acceleration, so a
-    // velocity set from outside pushes it for a moment.
+    // velocity set from outside pushes it for a moment. The navmesh is the ground at y = 0: an agent
+    // enabled away from it fails to attach and stays put.
     public class NavMeshAgent : Behaviour
     {
         private const float Acceleration = 8f;
@@ -98,6 +99,9 @@ namespace UnityEngine.AI
         public bool updateRotation = true;
         public Vector3 velocity;
         private Vector3? _destination;
+        private bool _onNavMesh = true;
+
+        internal override void OnEnabled() => _onNavMesh = Math.Abs(transform.position.y) < 1;
 
         public Vector3 destination
         {
@@ -113,6 +117,8 @@ namespace UnityEngine.AI
 
         internal void Move(float deltaTime)
         {
+            if (!_onNavMesh)
+                return;
             Vector3 way = destination - transform.position;
             Vector3 wanted = way.normalized * Math.Min(speed, (float)Math.Sqrt(2 * Acceleration * way.magnitude));
             Vector3 change = wanted - velocity;

@@ -151,7 +151,22 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (value && !_enabled)
+                    OnEnabled();
+                _enabled = value;
+            }
+        }
+
+        internal virtual void OnEnabled()
+        {
+        }
     }
 
     public class MonoBehaviour : Behaviour

@@ -213,6 +213,8 @@ public class CombatTests : ArenaTest
         RunUntil(() => _player.enabled, 0.2f);
         Assert.True(weapon.enabled && agent.enabled);
         Assert.Equal(new Vector3(0, 0, -3), _player.transform.position);
+        Engine.Run(0.5f);
+        Assert.True(_player.transform.position.x > 0.5f);
         _player.AddDamage(2);
         Assert.True(_player.enabled);
         Input.SetButton("Fire", true);

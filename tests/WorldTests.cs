@@ -163,8 +163,10 @@ public class WorldTests : ArenaTest
         };
         Component[] old = Singletons();
         Enemy oldEnemy = Find<Enemy>();
+        GameManager.Instance.EndGame();
         Input.SetButton("Start", true);
         Engine.Step();
+        Assert.Equal(1, Time.timeScale);
         Assert.All(old, o => Assert.False(o));
         Assert.False(oldEnemy);
         Component[] fresh = Singletons();
