@@ -88,9 +88,8 @@ public class Player : MonoBehaviour, IDamageable
 
     void Rotate()
     {
-        if (_rotation != new Vector3(0,0,0))
+        if (_rotation != Vector3.zero)
         {
-            Vector3 angle = Quaternion.LookRotation(_rotation, Vector3.up).eulerAngles;
             // Heading in degrees measured from +Z, so stick right (1,0,0) gives 90.
             float targetAngle = Mathf.Atan2(_rotation.x, _rotation.z) * Mathf.Rad2Deg;
             // _lerpTime is the maximum turn in degrees per second.
