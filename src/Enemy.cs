@@ -85,11 +85,9 @@ public class Enemy : MonoBehaviour, IDamageable
     public void Explode()
     {
         GameManager.Instance.Damageables.Remove(transform);
-        List<Transform> damageables = GameManager.Instance.Damageables;
-
-        Transform[] damageablesArray = damageables.ToArray();
+        Transform[] damageables = GameManager.Instance.Damageables.ToArray();
         
-        foreach (Transform damageable in damageablesArray)
+        foreach (Transform damageable in damageables)
         {
             float distance = Vector3.Distance(damageable.position, transform.position);
             
