@@ -56,32 +56,32 @@ public class FenceManager : Singleton<FenceManager>
     {
         while (true)
         {
-            Fence getNormalCloseGate = GetGateWithIsOpen(false);
+            Fence closedGate = GetGateWithIsOpen(false);
 
-            if (getNormalCloseGate)
-                getNormalCloseGate.Open();
+            if (closedGate)
+                closedGate.Open();
 
             if (_isHardCore)
             {
-                Fence getHardCloseGate = GetGateWithIsOpen(false);
+                Fence hardClosedGate = GetGateWithIsOpen(false);
 
-                if (getHardCloseGate)
-                    getHardCloseGate.Open();
+                if (hardClosedGate)
+                    hardClosedGate.Open();
             }
 
             yield return new WaitForSeconds(_currentOpenGateDuration);
 
-            Fence getNormalOpenGate = GetGateWithIsOpen(true);
+            Fence openGate = GetGateWithIsOpen(true);
 
-            if (getNormalOpenGate)
-                getNormalOpenGate.Close();
+            if (openGate)
+                openGate.Close();
 
             if (_isHardCore)
             {
-                Fence getHardOpenGate = GetGateWithIsOpen(true);
+                Fence hardOpenGate = GetGateWithIsOpen(true);
 
-                if (getHardOpenGate)
-                    getHardOpenGate.Close();
+                if (hardOpenGate)
+                    hardOpenGate.Close();
             }
 
             yield return new WaitForSeconds(_currentAlertModeDuration);
