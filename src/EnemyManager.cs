@@ -28,8 +28,8 @@ public class EnemyManager : Singleton<EnemyManager> {
             // Spawning pauses while at the cap, and the medium music cue plays once more than half
             // the cap is alive.
             yield return new WaitUntil(() => Enemies.Count < _maxEnemies);
-                if (Enemies.Count > Mathf.RoundToInt(_maxEnemies/2f))
-                    MusicManager.Instance.Medium();
+            if (Enemies.Count > Mathf.RoundToInt(_maxEnemies/2f))
+                MusicManager.Instance.Medium();
 
             int randomIndex = Random.Range(0, _spawnLocations.Length);
             
